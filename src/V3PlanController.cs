@@ -184,7 +184,7 @@ namespace GALLANIX.WebServer.Controllers.V3
                         id = sum.plan.planId,
                         name = sum.plan.planName
                     },
-                    planType = PlanSubTypeToCVModelsPlanSubtype(sum.subtype),
+                    planType = PlanSubTypeToCVModelsPlanType(sum.subtype),
                     associatedEntities = sum.numAssocEntities,
                     RPOHours = sum.rpoInMinutes / 60,
                     numberOfCopies = sum.numCopies,
@@ -197,7 +197,7 @@ namespace GALLANIX.WebServer.Controllers.V3
         /// Maps the detailed V2 plan subtype onto the coarser V3 plan type shown in summaries.
         /// Several subtypes collapse into one V3 type, so this mapping cannot be reversed.
         /// </summary>
-        private static CVModelsMsg.PlanType PlanSubTypeToCVModelsPlanSubtype(ApiMsg.PlanSubtype subtype)
+        private static CVModelsMsg.PlanType PlanSubTypeToCVModelsPlanType(ApiMsg.PlanSubtype subtype)
         {
             switch(subtype)
             {
